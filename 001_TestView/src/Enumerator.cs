@@ -37,4 +37,41 @@ namespace TestView
         Enum_Voltage_Low,
         Enum_Voltage_High,
     }
+
+    public enum ETipoTeste
+    {
+        App,
+        TestePadraoDiagnostico,
+        TesteSomenteBateria,
+        TesteSomenteAlternador,
+        TesteSomenteBalancoConsumo,
+        TesteSomenteCorrenteFuga,
+    }
+
+    public enum ETesteSequencial
+    {
+        Sequencial,
+    }
+
+    public enum EPadrao
+    {
+        Padrao,
+    }
+
+    public enum ETesteEnvio
+    {
+    }
+
+    public enum ETipoNorma
+    {
+        SAE,
+        ABNT,
+        DIN,
+        EN,
+        IEC,
+    }
+
+    public enum ETipoResultado
+    {
+    }
 }

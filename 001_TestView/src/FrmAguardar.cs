@@ -4,6 +4,8 @@ using TestView.Properties;
 
 namespace TestView
 {
+    public delegate void FecharDelegate();
+
     public sealed partial class FrmAguardar : Form
     {
         private readonly short _tempo;

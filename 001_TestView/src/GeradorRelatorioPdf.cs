@@ -3,12 +3,12 @@ using PdfSharp.Pdf;
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using TestView.Properties;
-using GARDENIAExceptionLogger;
 
 namespace TestView
 {
@@ -96,7 +96,7 @@ namespace TestView
         /// </summary>
         private void DrawPage(PdfPage page)
         {
-            DadosAnalise dados = _dados.ResultadoTeste.Dados;
+            Teste dados = _dados.ResultadoTeste.Dados;
             // Obtém objeto XGraphics
             XGraphics gfx = XGraphics.FromPdfPage(page);
 
@@ -346,13 +346,13 @@ namespace TestView
                 // Base64ToImage returns null for short data, and this falls back to the default
                 // logo. Any exception in this block skips the rest of the header, the title and
                 // the footer, and leaves _posicaoY unchanged.
-                XImage img = Imagens.Base64ToImage(Settings.Default.Logotipo) ?? Resources.Logotipo_default;
+                XImage img = ParaXImage(Imagens.Base64ToImage(Settings.Default.Logotipo) ?? Resources.Logotipo_default);
                 // The logo is 60x60 at (20,20); the header text starts at x=100, to its right.
-                gfx.DrawImage(img, new Rectangle(BordaX, 20, 60, 60));
+                gfx.DrawImage(img, new XRect(BordaX, 20, 60, 60));
 
-                XFont fontNome = new XFont(TipoFonte, 16, XFontStyle.Bold, fontOptions);
+                XFont fontNome = new XFont(TipoFonte, 16, XFontStyleEx.Bold, fontOptions);
                 gfx.DrawString($"{_dados.Concessionaria.Nome.Trim(),-50} ", fontNome, XBrushes.Black, 20 + 80, 40);
-                XFont fontDados = new XFont(TipoFonte, 9, XFontStyle.Regular, fontOptions);
+                XFont fontDados = new XFont(TipoFonte, 9, XFontStyleEx.Regular, fontOptions);
                 gfx.DrawString($"CONTATO:  {_dados.Concessionaria.Contato,-50} \t FONE:    {_dados.Concessionaria.Telefone,-50}", fontDados, XBrushes.Black, 20 + 80, 40 + 20);
                 gfx.DrawString($"ENDEREÇO: {_dados.Concessionaria.Endereco,-50} \t CELULAR: {_dados.Concessionaria.Celular,-50}", fontDados, XBrushes.Black, 20 + 80, 40 + 35);
                 gfx.DrawString($"TÉCNICO:  {_dados.Concessionaria.Tecnico,-50}", fontDados, XBrushes.Black, 20 + 80, 40 + 50);
@@ -360,14 +360,14 @@ namespace TestView
 
                 #region Título 
 
-                XFont titleFont = new XFont(TipoFonte, 20, XFontStyle.Bold);
+                XFont titleFont = new XFont(TipoFonte, 20, XFontStyleEx.Bold);
 
                 // 105 points, below the last header line, whose baseline is at 90.
                 _posicaoY = 20 + 80 + 5;
                 gfx.DrawLine(XPens.Black, BordaX, _posicaoY, gfx.PageSize.Width - BordaX, _posicaoY);
                 _posicaoY = _posicaoY + 4;
                 gfx.DrawString(title, titleFont, XBrushes.Black,
-                    new RectangleF(BordaX, (float)_posicaoY, (float)gfx.PageSize.Width - BordaX, (float)_posicaoY),
+                    new XRect(BordaX, (float)_posicaoY, (float)gfx.PageSize.Width - BordaX, (float)_posicaoY),
                     XStringFormats.TopCenter);
                 // Moves below the title by the font height before drawing the lower rule.
                 _posicaoY = _posicaoY + titleFont.GetHeight(gfx);
@@ -422,7 +422,7 @@ namespace TestView
                 return 50;
             }
 
-            XImage img = new Bitmap(bmp); // Aplicado o Bitmap pois a imagem é criada em outra thread
+            XImage img = ParaXImage(new Bitmap(bmp)); // Aplicado o Bitmap pois a imagem é criada em outra thread
             // Size in points at half scale; both axes use the horizontal resolution. Example: 400
             // px at 96 dpi gives 400*72/96*0.5 = 150 points.
             double imgWidth = img.PixelWidth * 72 / img.HorizontalResolution * 0.5;
@@ -438,6 +438,16 @@ namespace TestView
 
             return imgHeight;
         }
+
+        /// <summary>
+        /// Entrega a imagem ao PDFsharp como PNG em memória
+        /// </summary>
+        private static XImage ParaXImage(Image imagem)
+        {
+            var ms = new MemoryStream();
+            imagem.Save(ms, ImageFormat.Png);
+            return XImage.FromStream(ms);
+        }
         
         /// <summary>
         /// Desenha um texto
@@ -445,7 +455,7 @@ namespace TestView
         private void DrawText(XGraphics gfx, string valor)
         {
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi , PdfFontEmbedding.Always);
-            XFont fontCampo = new XFont(TipoFonte, 7, XFontStyle.Regular, fontOptions);
+            XFont fontCampo = new XFont(TipoFonte, 7, XFontStyleEx.Regular, fontOptions);
             double heigh = fontCampo.GetHeight(gfx);
             gfx.DrawString(valor, fontCampo, XBrushes.Black, BordaX, _posicaoY);
             _posicaoY = _posicaoY + heigh * 1.1;
@@ -459,8 +469,8 @@ namespace TestView
         private void DrawText(XGraphics gfx, StringFormatPdf valor)
         {
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always);
-            XFont fontCampo = new XFont(valor.FonteCampo.FontFamily, valor.FonteCampo.Size, valor.FonteCampo.Style, fontOptions);
-            XFont fontValor = new XFont(valor.FonteValor.FontFamily, valor.FonteValor.Size, valor.FonteValor.Style, fontOptions);
+            XFont fontCampo = new XFont(valor.FonteCampo.FontFamily.Name, valor.FonteCampo.Size, (XFontStyleEx)valor.FonteCampo.Style, fontOptions);
+            XFont fontValor = new XFont(valor.FonteValor.FontFamily.Name, valor.FonteValor.Size, (XFontStyleEx)valor.FonteValor.Style, fontOptions);
             double heigh = fontCampo.GetHeight(gfx);
 
             // Empty pieces are dropped, so "" produces no columns and leading or doubled tabs add
@@ -478,8 +488,8 @@ namespace TestView
             {
                 // The ':' removed by Split is added back to the label, and the value starts right
                 // after the label's measured width.
-                gfx.DrawString(item[0] + ":", fontCampo, new XSolidBrush(valor.FonteCampoCor), posicaoX, _posicaoY);
-                gfx.DrawString(item[1], fontValor, new XSolidBrush(valor.FonteValorCor), posicaoX + gfx.MeasureString(item[0] + ":", fontCampo).Width, _posicaoY);
+                gfx.DrawString(item[0] + ":", fontCampo, new XSolidBrush(XColor.FromArgb(valor.FonteCampoCor.ToArgb())), posicaoX, _posicaoY);
+                gfx.DrawString(item[1], fontValor, new XSolidBrush(XColor.FromArgb(valor.FonteValorCor.ToArgb())), posicaoX + gfx.MeasureString(item[0] + ":", fontCampo).Width, _posicaoY);
 
                 posicaoX += spaceAvailable;
             }
@@ -497,7 +507,7 @@ namespace TestView
         {
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always);
             // Section titles are 11 pt bold and advance by exactly one font height.
-            XFont fontCampo = new XFont(TipoFonte, 11, XFontStyle.Bold, fontOptions);
+            XFont fontCampo = new XFont(TipoFonte, 11, XFontStyleEx.Bold, fontOptions);
             double heigh = fontCampo.GetHeight(gfx);
             gfx.DrawString(valor, fontCampo, XBrushes.Black, BordaX, _posicaoY);
             _posicaoY = _posicaoY + heigh;
