@@ -1,5 +1,7 @@
 using PdfSharp.Drawing;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
+using PdfSharp.Snippets.Font;
 using System;
 using System.Diagnostics;
 using System.Drawing;
@@ -39,13 +41,20 @@ namespace TestView
 
         private DadosRelatorio _dados;
 
+        static GeradorRelatorioPdf()
+        {
+            // Fora do Windows não há fontes da plataforma: usa as fontes que o PDFsharp traz.
+            GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            GlobalFontSettings.FallbackFontResolver = new FailsafeFontResolver();
+        }
+
         public bool PrintPdf(DadosRelatorio dados, string diretorio)
         {
             _dados = dados;
 
             // The file name is the report name followed by the battery reference in brackets, e.g.
             // Filename "T01" and Bateria "123" give "T01[123].pdf" inside diretorio.
-            string nomeArquivo = $"{diretorio}\\{_dados.Filename + "[" + _dados.Cliente.Bateria + "]"}.pdf";
+            string nomeArquivo = Path.Combine(diretorio, $"{_dados.Filename + "[" + _dados.Cliente.Bateria + "]"}.pdf");
 
             //No caso de arquivo existente
             if (File.Exists(nomeArquivo))
@@ -87,7 +96,10 @@ namespace TestView
                 return false;
             }
             //Abre o arquivo com os padrões
-            Process.Start(nomeArquivo);
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", "\"" + nomeArquivo + "\"");
+            else
+                Process.Start(nomeArquivo);
             return true;
         }
 
@@ -123,7 +135,7 @@ namespace TestView
             stringFormatPdf.Texto = $"KM:      {_dados.Cliente.Km,-20} \t PLACA:   {_dados.Cliente.Placa,-20}";
             DrawText(gfx, stringFormatPdf);
 
-            DrawLine(gfx, new XPen(XColor.FromName("Black"), 1));
+            DrawLine(gfx, new XPen(XColors.Black, 1));
 
             stringFormatPdf.FonteCampo = new Font(TipoFonte, 12, FontStyle.Bold);
             stringFormatPdf.FonteCampoCor = Color.Black;
@@ -134,7 +146,7 @@ namespace TestView
 
             DrawText(gfx, stringFormatPdf);
 
-            DrawLine(gfx, new XPen(XColor.FromName("Black"), 1));
+            DrawLine(gfx, new XPen(XColors.Black, 1));
 
             // Bateria
             bool testeBateria =
@@ -189,7 +201,7 @@ namespace TestView
 
             _posicaoY = posicaoYAux + imgHeight + 10;
 
-            DrawLine(gfx, new XPen(XColor.FromName("Black"), 1));
+            DrawLine(gfx, new XPen(XColors.Black, 1));
 
             // SC
             bool testeSC =
@@ -225,7 +237,7 @@ namespace TestView
             stringFormatPdf.Texto = "";
             DrawText(gfx, stringFormatPdf);
 
-            DrawLine(gfx, new XPen(XColor.FromName("Black"), 1));
+            DrawLine(gfx, new XPen(XColors.Black, 1));
 
             // BC
             bool testeBC =
@@ -259,7 +271,7 @@ namespace TestView
             stringFormatPdf.Texto = "";
             DrawText(gfx, stringFormatPdf);
 
-            DrawLine(gfx, new XPen(XColor.FromName("Black"), 1));
+            DrawLine(gfx, new XPen(XColors.Black, 1));
 
             // Correte de Fuga
             bool testeCF =
@@ -308,7 +320,7 @@ namespace TestView
             stringFormatPdf.Texto = "";
             DrawText(gfx, stringFormatPdf);
 
-            DrawLine(gfx, new XPen(XColor.FromName("Black"), 1));
+            DrawLine(gfx, new XPen(XColors.Black, 1));
             stringFormatPdf.FonteCampo = new Font(TipoFonte, 7, FontStyle.Bold);
             stringFormatPdf.FonteCampoCor = Color.Black;
             stringFormatPdf.FonteValor = new Font(TipoFonte, 7, FontStyle.Regular);
@@ -370,7 +382,7 @@ namespace TestView
                     new XRect(BordaX, (float)_posicaoY, (float)gfx.PageSize.Width - BordaX, (float)_posicaoY),
                     XStringFormats.TopCenter);
                 // Moves below the title by the font height before drawing the lower rule.
-                _posicaoY = _posicaoY + titleFont.GetHeight(gfx);
+                _posicaoY = _posicaoY + titleFont.GetHeight();
                 gfx.DrawLine(XPens.Black, BordaX, _posicaoY, gfx.PageSize.Width - BordaX, _posicaoY);
                 _posicaoY = _posicaoY + 12;
 
@@ -456,7 +468,7 @@ namespace TestView
         {
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi , PdfFontEmbedding.Always);
             XFont fontCampo = new XFont(TipoFonte, 7, XFontStyleEx.Regular, fontOptions);
-            double heigh = fontCampo.GetHeight(gfx);
+            double heigh = fontCampo.GetHeight();
             gfx.DrawString(valor, fontCampo, XBrushes.Black, BordaX, _posicaoY);
             _posicaoY = _posicaoY + heigh * 1.1;
             // Lets the form process pending messages between lines.
@@ -471,7 +483,7 @@ namespace TestView
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always);
             XFont fontCampo = new XFont(valor.FonteCampo.FontFamily.Name, valor.FonteCampo.Size, (XFontStyleEx)valor.FonteCampo.Style, fontOptions);
             XFont fontValor = new XFont(valor.FonteValor.FontFamily.Name, valor.FonteValor.Size, (XFontStyleEx)valor.FonteValor.Style, fontOptions);
-            double heigh = fontCampo.GetHeight(gfx);
+            double heigh = fontCampo.GetHeight();
 
             // Empty pieces are dropped, so "" produces no columns and leading or doubled tabs add
             // none.
@@ -508,7 +520,7 @@ namespace TestView
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always);
             // Section titles are 11 pt bold and advance by exactly one font height.
             XFont fontCampo = new XFont(TipoFonte, 11, XFontStyleEx.Bold, fontOptions);
-            double heigh = fontCampo.GetHeight(gfx);
+            double heigh = fontCampo.GetHeight();
             gfx.DrawString(valor, fontCampo, XBrushes.Black, BordaX, _posicaoY);
             _posicaoY = _posicaoY + heigh;
             Application.DoEvents();

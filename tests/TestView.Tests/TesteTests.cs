@@ -65,5 +65,14 @@ namespace TestView.Tests
             var dados = new CResultadoTeste().Dados;
             Assert.Throws<IndexOutOfRangeException>(() => dados.PacoteDadosStr = Pacote.Texto(new byte[92]));
         }
+
+        [Fact]
+        public void ToStringMontaALinhaDoTeste()
+        {
+            var dados = new CResultadoTeste().Dados;
+            dados.PacoteDadosStr = Pacote.Texto(Pacote.Monta());
+            // {0} recebe o texto da bateria 2 e {1} o tipo do teste; o da bateria 1 fecha a linha.
+            Assert.Equal("0;012345;000000;Recarregar;;TestePadraoDiagnostico;200;SAE;12.5;10.25;200;0;SAE;0;0;0;14.2;0;12.3;Aprovada;", dados.ToString());
+        }
     }
 }
