@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 namespace TestView
@@ -11,8 +12,16 @@ namespace TestView
         [STAThread]
         static void Main()
         {
+            // Fora do Windows o Firebird embarcado é o libfbclient do sistema, e o banco fica em
+            // BD/BD.fdb ao lado do programa.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                BancoDados.Csb.ClientLibrary = "libfbclient.so.2";
+                BancoDados.Csb.Database = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "BD", BancoDados.FilenameDatabase);
+            }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new FrmPrincipal());
         }
     }
 }

@@ -11,7 +11,7 @@ namespace TestView.Tests
 {
     /// <summary>
     /// Responde, pelo teste, às caixas de mensagem que o programa abre: guarda o texto de cada uma
-    /// e clica o botão pedido, ou o único que houver.
+    /// e clica o botão pedido, ou o único que houver. Na escolha de pasta, clica OK.
     /// </summary>
     sealed class Caixas : IDisposable
     {
@@ -22,11 +22,19 @@ namespace TestView.Tests
         {
             _timer.Tick += (s, e) =>
             {
-                foreach (var caixa in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                foreach (var caixa in Application.OpenForms.Cast<Form>().ToList())
                 {
-                    Textos.Add((string)caixa.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(caixa));
                     var botoes = caixa.Controls.OfType<Button>().ToList();
-                    (botoes.FirstOrDefault(b => b.Text == botao) ?? botoes[0]).PerformClick();
+                    if (caixa.GetType().Name == "MessageBoxForm")
+                    {
+                        Textos.Add((string)caixa.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(caixa));
+                        (botoes.FirstOrDefault(b => b.Text == botao) ?? botoes[0]).PerformClick();
+                    }
+                    else if (caixa.GetType().Name == "DialogForm")
+                    {
+                        // A escolha de pasta: aceita a pasta que o teste já deixou escolhida.
+                        botoes.First(b => b.Text == "OK").PerformClick();
+                    }
                 }
             };
             _timer.Start();
