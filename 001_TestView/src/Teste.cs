@@ -171,8 +171,7 @@ namespace TestView
 		public override string ToString()
 		{
             // The fields are joined into the format string itself, so only {0} and {1} are
-            // placeholders; they receive the status text of battery 2 and the test type. The
-            // status text of battery 1 is joined last, at the end of the line.
+            // placeholders; they receive the status texts of battery 1 and battery 2.
             return string.Format(TesteNumero.ToString(CultureInfo.InvariantCulture) + ";" +
                 TesteNumeroReferencia1.ToString("000000") + ";" +
                 TesteNumeroReferencia2.ToString("000000") + ";{0};{1};" +
