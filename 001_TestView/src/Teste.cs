@@ -44,14 +44,15 @@ namespace TestView
 		}
 
 		/// <summary>
-		/// Round-trips the packet as decimal bytes separated by ';', for example "12;0;255;".
+		/// Round-trips the packet as decimal bytes separated by ';', for example "12;0;255;". A
+		/// cleared packet reads back as "".
 		/// </summary>
 		public string PacoteDadosStr
 		{
 			get
 			{
 				_lista.Clear();
-				foreach (var b in _pacoteDados)
+				foreach (var b in _pacoteDados ?? new byte[0])
 				{
 					_lista.Add(b);
 				}
@@ -188,12 +189,12 @@ namespace TestView
 				TensaoFinalAlternador.ToString(CultureInfo.InvariantCulture) + ";" +
 				CorrenteFinalAlternador.ToString(CultureInfo.InvariantCulture) + ";" +
 
-				CorrenteFuga.ToString(CultureInfo.InvariantCulture) + ";" +
+				CorrenteFuga.ToString(CultureInfo.InvariantCulture) + ";",
 		
 				(StatusBateria1.TesteRecarregado ? (StatusBateria1.TesteAprovado ? "Aprovada" : "Reprovada") :
-				(StatusBateria1.TesteAprovado ? "OK" : "Recarregar")) + ";",
+				(StatusBateria1.TesteAprovado ? "OK" : "Recarregar")),
 				(StatusBateria2.TesteRecarregado ? (StatusBateria2.TesteAprovado ? "Aprovada" : "Reprovada") :
-				(StatusBateria2.TesteAprovado ? "OK" : "Recarregar")) + ";",
+				(StatusBateria2.TesteAprovado ? "OK" : "Recarregar")),
                 Enum.GetName(typeof(ETipoTeste), TipoTeste), Enum.GetName(typeof(ETipoNorma),NormaBat1));
 
 		}

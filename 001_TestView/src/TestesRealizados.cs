@@ -80,7 +80,7 @@ namespace TestView
 			set
 			{
 				// "FALSE" or an empty string marks no packet and clears the buffer, so a later
-				// read of the getter throws on null.
+				// read of the getter gives "".
 				if (value != "FALSE" && value != "")
 				{
 					string [] parser = value.Split(new char[]{ ';' }, StringSplitOptions.RemoveEmptyEntries);
@@ -105,7 +105,7 @@ namespace TestView
 			get
 			{
 				_lista.Clear();
-				foreach (byte pacote in _pacoteDados)
+				foreach (byte pacote in _pacoteDados ?? new byte[0])
 				{
 					_lista.Add(pacote);
 				}
@@ -195,8 +195,8 @@ namespace TestView
 
 		public override string ToString()
 		{
-			// Only the two battery status texts and the enum names pass through the format
-			// placeholders; a literal brace in the other parts would break String.Format.
+			// Only the two battery status texts fill the format placeholders {0} and {1}; a
+			// literal brace in the other parts would break String.Format.
 			string retorno = String.Format(
 				TesteNumero.ToString(CultureInfo.InvariantCulture) + ";" +
 				TesteNumeroReferencia1.ToString("000000") + ";" +
@@ -215,9 +215,9 @@ namespace TestView
 				CorrenteTesteBat2 + ";" +
 				TensaoFinalAlternador.ToString(CultureInfo.InvariantCulture) + ";" +
 				CorrenteFinalAlternador.ToString(CultureInfo.InvariantCulture) + ";" +
-				CorrenteFuga.ToString(CultureInfo.InvariantCulture) + ";" +
-				(StatusBateria1.TesteRecarregado ? (StatusBateria1.TesteAprovado ? "Aprovada" : "Reprovada") : (StatusBateria1.TesteAprovado ? "OK" : "Recarregar")) + ";",
-				(StatusBateria2.TesteRecarregado ? (StatusBateria2.TesteAprovado ? "Aprovada" : "Reprovada") : (StatusBateria2.TesteAprovado ? "OK" : "Recarregar")) + ";",
+				CorrenteFuga.ToString(CultureInfo.InvariantCulture) + ";",
+				(StatusBateria1.TesteRecarregado ? (StatusBateria1.TesteAprovado ? "Aprovada" : "Reprovada") : (StatusBateria1.TesteAprovado ? "OK" : "Recarregar")),
+				(StatusBateria2.TesteRecarregado ? (StatusBateria2.TesteAprovado ? "Aprovada" : "Reprovada") : (StatusBateria2.TesteAprovado ? "OK" : "Recarregar")),
 				Enum.GetName(typeof(ETipoTeste), TipoTeste),
 				Enum.GetName(typeof(ETipoNorma), NormaBat1)
 			);

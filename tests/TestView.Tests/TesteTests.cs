@@ -55,7 +55,7 @@ namespace TestView.Tests
                 dados.PacoteDadosStr = texto;
 
                 Assert.Equal(12345, dados.TesteNumeroReferencia1);
-                Assert.Throws<NullReferenceException>(() => dados.PacoteDadosStr);
+                Assert.Equal("", dados.PacoteDadosStr);
             }
         }
 
@@ -71,8 +71,8 @@ namespace TestView.Tests
         {
             var dados = new CResultadoTeste().Dados;
             dados.PacoteDadosStr = Pacote.Texto(Pacote.Monta());
-            // {0} recebe o texto da bateria 2 e {1} o tipo do teste; o da bateria 1 fecha a linha.
-            Assert.Equal("0;012345;000000;Recarregar;;TestePadraoDiagnostico;200;SAE;12.5;10.25;200;0;SAE;0;0;0;14.2;0;12.3;Aprovada;", dados.ToString());
+            // {0} recebe o texto da bateria 1 e {1} o da bateria 2.
+            Assert.Equal("0;012345;000000;Aprovada;Recarregar;200;SAE;12.5;10.25;200;0;SAE;0;0;0;14.2;0;12.3;", dados.ToString());
         }
     }
 }
