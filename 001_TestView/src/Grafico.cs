@@ -373,7 +373,7 @@ namespace TestView
                                 : Pontos1[i + 1] < ValorBomAte
                                     ? new Pen(CorLinhaGraficoBom, 2)
                                     : new Pen(CorLinhaGraficoOtimo, 2))
-                        : new Pen(ForeColor, 2);
+                        : new Pen(forceColor, 2);
 
                     g.SmoothingMode = SmoothingMode.HighQuality;
                     g.PixelOffsetMode = PixelOffsetMode.HighQuality;
@@ -404,7 +404,7 @@ namespace TestView
                             : Pontos2[i + 1] < ValorBomAte
                                 ? new Pen(CorLinhaGraficoBom, 2)
                                 : new Pen(CorLinhaGraficoOtimo, 2))
-                    : new Pen(ForeColor, 2);
+                    : new Pen(forceColor, 2);
 
                     // The dashed pen keeps the second series apart from the solid first one where
                     // they overlap.
@@ -417,6 +417,7 @@ namespace TestView
                 }
             }
 
+            g.Dispose();
             // Copied without scaling so grid lines stay on whole pixels.
             e.DrawImageUnscaled(_graficoBitmap, 0, 0);
             // Holds the bitmap from the last paint. It stays null until the control has been
@@ -436,6 +437,7 @@ namespace TestView
         {
             // Repaints on every resize, so the grid is re-snapped to the new size.
             Refresh();
+            base.OnResize(e);
         }
 
         protected override void Dispose(bool disposing)

@@ -44,8 +44,18 @@ namespace TestView.Tests
             Assert.Equal(Color.Gold.ToArgb(), bmp.GetPixel(140, Y(9.9f)).ToArgb());
             Assert.Equal(Color.Lime.ToArgb(), bmp.GetPixel(180, Y(11)).ToArgb());
 
-            // Sem cores, a curva usa a cor do texto do controle.
-            Assert.Equal(SystemColors.ControlText.ToArgb(), Desenha(pontos, false).GetPixel(180, Y(11)).ToArgb());
+            // Sem cores, a curva usa a cor do texto do padrão de cores: branca no fundo preto.
+            Assert.Equal(Color.White.ToArgb(), Desenha(pontos, false).GetPixel(180, Y(11)).ToArgb());
+        }
+
+        [Fact]
+        public void RedimensionarAvisaQuemOuveResize()
+        {
+            var grafico = new Grafico { Size = new Size(400, 280) };
+            var avisos = 0;
+            grafico.Resize += (s, e) => avisos++;
+            grafico.Size = new Size(300, 200);
+            Assert.True(avisos > 0);
         }
     }
 }
