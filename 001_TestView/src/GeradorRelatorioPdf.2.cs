@@ -63,8 +63,8 @@ namespace TestView
 
             try
             {
-                // A save failure is only reported to the user; execution still continues to the
-                // viewer and the method still returns true.
+                // A save failure is reported to the user and returns false; the viewer is not
+                // started.
                 _sDocument.Save(arquivo);
                 MessageBox.Show(Resources.GeradorRelatorioPdf_PrintPdf_Arquivo_gerado_com_sucesso_,
                                 Resources.GeradorRelatorioPdf_PrintPdf_PDF_Gerado, MessageBoxButtons.OK,
@@ -74,11 +74,11 @@ namespace TestView
             {
                 MessageBox.Show(Resources.GeradorRelatorioPdf_PrintPdf_Arquivo_não_pode_ser_gerado___verifique_se_seu_visualizador_de_PDF_está_aberto_, Resources.GeradorRelatorioPdf_PrintPdf_PDF_não_gerado, MessageBoxButtons.OK,
                                 MessageBoxIcon.Hand);
+                return false;
             }
             // ...AND START A VIEWER
             System.Diagnostics.Process.Start(arquivo);
-            // True is returned whether or not the save succeeded; false only means the user
-            // declined to overwrite.
+            // False means the user declined to overwrite or the save failed.
             return true;
         }
 
@@ -473,7 +473,7 @@ namespace TestView
                 var font = new XFont(TipoFonte, 16, XFontStyle.Bold, fo);
                 // The workshop name and details are placed at fixed coordinates beside the 60x60
                 // logo, starting at x = 100.
-                gfx.DrawString(string.Format("{0,-50} ", _dados.Concessionaria.Nome.Trim()), font, XBrushes.Black, 100, 40);
+                gfx.DrawString(string.Format("{0,-50} ", _dados.Concessionaria.Nome?.Trim()), font, XBrushes.Black, 100, 40);
                 var font1 = new XFont(TipoFonte, 9, XFontStyle.Regular, fo);
                 gfx.DrawString(
                     string.Format("CONTATO:  {0,-50} \t FONE:    {1,-50}", _dados.Concessionaria.Contato,

@@ -291,13 +291,15 @@ namespace TestView
             stringFormatPdf.Texto = $"Ah INFORMADO:   {((testeCF ? (_dados.Cliente.BateriaAh == "" ? "-" : _dados.Cliente.BateriaAh.ToString().Replace(',', '.')) : "-") + " Ah"),-20}";
             DrawText(gfx, stringFormatPdf);
             int diasCorrenteFuga = 0;
-            // Days are computed only when the leakage test counts and an Ah value was entered;
-            // otherwise the line shows "-".
-            if (testeCF && _dados.Cliente.BateriaAh != "")
+            // Days are computed only when the leakage test counts and the Ah value entered is a
+            // number, with ',' or '.' as the decimal separator; otherwise the line shows "-".
+            double ahInformado;
+            bool ahValido = double.TryParse(_dados.Cliente.BateriaAh?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out ahInformado);
+            if (testeCF && ahValido)
             {
                 //A energia extraída da bateria em vinte e quatro horas para a vida útil será de 0,024 Ah x (Ah/2.5) sendo assim, o tempo aproximado de descarga completa será calculado pela equação a seguir: 
                 //T(dias) = Ah/2.5/0,024 x I
-                float ah = (float)Convert.ToDouble(_dados.Cliente.BateriaAh);
+                float ah = (float)ahInformado;
                 float correnteFuga = (float)Convert.ToDouble(_dados.ResultadoTeste.Dados.CorrenteFuga);
                 // Example: 60 Ah and 10 mA give (60/2.5)/(10*0.024) = 24/0.24 = 100 days. A zero
                 // current gives +Infinity, which the cap below turns into 180.
@@ -310,7 +312,7 @@ namespace TestView
                 // The cast truncates, e.g. 99.9 days prints 99.
                 diasCorrenteFuga = (int)dias;
             }
-            stringFormatPdf.Texto = $"DIAS ESTIMADOS: {((testeCF ? _dados.Cliente.BateriaAh == "" ? "-" : diasCorrenteFuga.ToString(CultureInfo.InvariantCulture) : "-") + " Dias"),-20}";
+            stringFormatPdf.Texto = $"DIAS ESTIMADOS: {((testeCF ? !ahValido ? "-" : diasCorrenteFuga.ToString(CultureInfo.InvariantCulture) : "-") + " Dias"),-20}";
             DrawText(gfx, stringFormatPdf);
 
             stringFormatPdf.FonteCampo = new Font(TipoFonte, 20, FontStyle.Bold);
@@ -330,6 +332,7 @@ namespace TestView
 
             DrawTextTitle(gfx, "TESTE REALIZADO EM: " + _dados.ResultadoTeste.DataTeste);
             DrawTextTitle(gfx, "DOWNLOAD REALIZADO EM: " + _dados.ResultadoTeste.DataDown);
+            gfx.Dispose();
         }
         
         /// <summary>
@@ -363,7 +366,7 @@ namespace TestView
                 gfx.DrawImage(img, new XRect(BordaX, 20, 60, 60));
 
                 XFont fontNome = new XFont(TipoFonte, 16, XFontStyleEx.Bold, fontOptions);
-                gfx.DrawString($"{_dados.Concessionaria.Nome.Trim(),-50} ", fontNome, XBrushes.Black, 20 + 80, 40);
+                gfx.DrawString($"{_dados.Concessionaria.Nome?.Trim(),-50} ", fontNome, XBrushes.Black, 20 + 80, 40);
                 XFont fontDados = new XFont(TipoFonte, 9, XFontStyleEx.Regular, fontOptions);
                 gfx.DrawString($"CONTATO:  {_dados.Concessionaria.Contato,-50} \t FONE:    {_dados.Concessionaria.Telefone,-50}", fontDados, XBrushes.Black, 20 + 80, 40 + 20);
                 gfx.DrawString($"ENDEREÇO: {_dados.Concessionaria.Endereco,-50} \t CELULAR: {_dados.Concessionaria.Celular,-50}", fontDados, XBrushes.Black, 20 + 80, 40 + 35);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -92,6 +93,32 @@ namespace TestView.Tests
             Assert.Equal(8, regras);
             // O gráfico da bateria (fundo preto) à direita, sob a primeira regra da seção.
             Assert.True(pagina.Count(l => Escura(l, 870, 1130, 0.7) && !Escura(l, 60, 1130, 0.95)) > 100);
+        }
+
+        [Fact]
+        public void DiasEstimadosComAhDeVirgulaOuSemNumero()
+        {
+            var cultura = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                // 60,5 Ah e 12,3 mA: (60.5 / 2.5) / (12.3 * 0.024) = 81,98 dias.
+                foreach (var caso in new[] { new[] { "60,5", "81" }, new[] { "sessenta", "-" } })
+                {
+                    var pasta = Pasta();
+                    var dados = Dados(Pacote.Monta());
+                    dados.Cliente.BateriaAh = caso[0];
+                    using (new Caixas())
+                    {
+                        Assert.True(new GeradorRelatorioPdf().PrintPdf(dados, pasta));
+                    }
+                    Assert.Matches(@"DIAS ESTIMADOS:\s+" + caso[1] + " Dias", TextoPdf(Path.Combine(pasta, "T1[777].pdf")));
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultura;
+            }
         }
 
         [Fact]
