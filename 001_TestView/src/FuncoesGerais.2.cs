@@ -23,11 +23,12 @@ namespace TestView
 			// the label, so text wider than the label is clipped.
 			Graphics g = cnt.CreateGraphics();
 			Bitmap bmp = new Bitmap(cnt.Width, cnt.Height, g);
+			g.Dispose();
 			Graphics bg = Graphics.FromImage(bmp);
 			bg.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 			bg.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
 			// Fills the entire client area with the label's background color
-			bg.FillRectangle(new SolidBrush(cnt.BackColor), cnt.ClientRectangle);
+			using (var fundo = new SolidBrush(cnt.BackColor)) bg.FillRectangle(fundo, cnt.ClientRectangle);
 
 			// Calculates the string position of where it should be drawn on the label
 			#region Horizontal
@@ -66,9 +67,10 @@ namespace TestView
 
 			// Draws the string at the calculated position with 2 pixels added to each the  x and y coordinates, for a 3D shadow effect
 
-			bg.DrawString(cnt.Text, cnt.Font, new SolidBrush(Color.FromArgb(50, cnt.ForeColor.R, cnt.ForeColor.G, cnt.ForeColor.B)), new Point(BackX + 2, BackY + 2));
+			using (var sombra = new SolidBrush(Color.FromArgb(50, cnt.ForeColor.R, cnt.ForeColor.G, cnt.ForeColor.B))) bg.DrawString(cnt.Text, cnt.Font, sombra, new Point(BackX + 2, BackY + 2));
 			// Draws the string ontop of the shadow at the original x and y coordinates
-			bg.DrawString(cnt.Text, cnt.Font, new SolidBrush(cnt.ForeColor), new Point(BackX, BackY));
+			using (var texto = new SolidBrush(cnt.ForeColor)) bg.DrawString(cnt.Text, cnt.Font, texto, new Point(BackX, BackY));
+			bg.Dispose();
 			// From here the label shows only the image; clearing Text prevents the text being
 			// painted twice. Calling again after this measures an empty string.
 			cnt.Image = bmp;

@@ -20,11 +20,12 @@ namespace TestView
             Graphics g = cnt.CreateGraphics();
             Bitmap bmp;
             bmp = new Bitmap(cnt.Width, cnt.Height, g);
+            g.Dispose();
 
             Graphics gg = Graphics.FromImage(bmp);
             gg.SmoothingMode = SmoothingMode.AntiAlias;
             gg.PixelOffsetMode = PixelOffsetMode.HighQuality;
-            gg.FillRectangle(new SolidBrush(cnt.BackColor), cnt.ClientRectangle);
+            using (var fundo = new SolidBrush(cnt.BackColor)) gg.FillRectangle(fundo, cnt.ClientRectangle);
 
             // Alignment comes from the ContentAlignment name, for example "MiddleCenter", which
             // gives one horizontal and one vertical part.
@@ -56,8 +57,9 @@ namespace TestView
             }
 
             // Alpha 50 of 255 makes the shadow a faint copy of the text color.
-            gg.DrawString(cnt.Text, cnt.Font, new SolidBrush(Color.FromArgb(50, cnt.ForeColor.R, cnt.ForeColor.G, cnt.ForeColor.B)), new Point(x + 2, y + 2));
-            gg.DrawString(cnt.Text, cnt.Font, new SolidBrush(cnt.ForeColor), new Point(x, y));
+            using (var sombra = new SolidBrush(Color.FromArgb(50, cnt.ForeColor.R, cnt.ForeColor.G, cnt.ForeColor.B))) gg.DrawString(cnt.Text, cnt.Font, sombra, new Point(x + 2, y + 2));
+            using (var texto = new SolidBrush(cnt.ForeColor)) gg.DrawString(cnt.Text, cnt.Font, texto, new Point(x, y));
+            gg.Dispose();
             cnt.Image = bmp;
             // Cleared so the label does not draw its text again over the image.
             cnt.Text = "";
