@@ -238,7 +238,7 @@ namespace TestViewConnector
                 }
             } while (_verificacoes);
             // The handler must be removed first, or WindowClosing would cancel the Close below.
-            Closing -= WindowClosing;
+            Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => Closing -= WindowClosing));
             _mNotifyIcon.Dispose();
             _mNotifyIcon = null;
             Dispatcher.Invoke(DispatcherPriority.Normal, new Action(Close));
@@ -320,6 +320,7 @@ namespace TestViewConnector
                 lstPortas.AddRange(valueNames.Where(x => x.Contains(@"\Device\VCP0")).Select(x => key.GetValue(x) + ":" + x));
                 lstPortas.AddRange(valueNames.Where(x => x.Contains(@"\Device\ProlificSerial")).Select(x => key.GetValue(x) + ":" + x));
                 lstPortas.AddRange(valueNames.Where(x => x.Contains(@"\Device\VSPE_SERIAL")).Select(x => key.GetValue(x) + ":" + x));
+                key.Close();
             }
 
             return lstPortas.ToArray();
@@ -395,16 +396,19 @@ namespace TestViewConnector
         {
             var sRaw = bytes.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             // The length field counts the whole content minus 2, e.g. content of 12 characters
-            // must begin "0C". A value above 255 does not fit a byte.
-            if (byte.Parse(sRaw[0], NumberStyles.AllowHexSpecifier) == (bytes.Length - 2))
+            // must begin "0C". An empty frame, or a length field that is not one hex byte, is
+            // ignored.
+            byte tamanho;
+            if (sRaw.Length > 0 && byte.TryParse(sRaw[0], NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out tamanho) && tamanho == (bytes.Length - 2))
             {
                 if (_oldbytes != bytes)
                 {
                     if (sRaw.Length == 3)
                     {
                         // The CRC covers the payload's hex characters as text, not the decoded
-                        // bytes.
-                        if (Calcula_CRC_Normal(sRaw[1]) == ushort.Parse(sRaw[2], NumberStyles.AllowHexSpecifier))
+                        // bytes. A CRC field that is not hex is ignored too.
+                        ushort crc;
+                        if (ushort.TryParse(sRaw[2], NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out crc) && Calcula_CRC_Normal(sRaw[1]) == crc)
                         {
                             var buffer = StringToByteArray(sRaw[1]);
                             if (DecodificaPacote(buffer))
