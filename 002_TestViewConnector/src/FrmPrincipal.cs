@@ -608,7 +608,16 @@ namespace TestViewConnector
                 _sp.Close();
                 var lstparamS = Settings.Default.PortaComm.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                 _sp.PortName = lstparamS[0];
-                _sp.Open();
+                try
+                {
+                    _sp.Open();
+                }
+                catch (Exception erro)
+                {
+                    // A port in use or removed is left to the worker, which opens it once Windows
+                    // lists it and it is free.
+                    AtualizaMensagem(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " : Erro: " + erro.Message);
+                }
                 if (!_bg2.IsBusy)
                 {
                     _bg2.RunWorkerAsync();
