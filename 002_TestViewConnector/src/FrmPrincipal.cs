@@ -369,14 +369,14 @@ namespace TestViewConnector
         }
 
         /// <summary>
-        /// Parses hex digit pairs; the value of WM_CLOSE, 16, is used as the radix. For example
-        /// "A0FF" gives {0xA0, 0xFF}. An odd length throws on the last Substring.
+        /// Parses hex digit pairs. For example "A0FF" gives {0xA0, 0xFF}. An odd length throws on
+        /// the last Substring.
         /// </summary>
         public static byte[] StringToByteArray(string hex)
         {
             return Enumerable.Range(0, hex.Length)
                              .Where(x => x % 2 == 0)
-                             .Select(x => Convert.ToByte(hex.Substring(x, 2), WM_CLOSE))
+                             .Select(x => Convert.ToByte(hex.Substring(x, 2), 16))
                              .ToArray();
         }
         #endregion Trata Dados Recebidos
