@@ -142,11 +142,11 @@ namespace TestViewConnector
             // The log is shown newest first, and empty slots are skipped.
             var msgReversed = _mensagens.Reverse().ToArray();
             txtMensagem.Clear();
-            foreach (var _f in msgReversed)
+            foreach (var msg in msgReversed)
             {
-                if (!string.IsNullOrEmpty(_f))
+                if (!string.IsNullOrEmpty(msg))
                 {
-                    txtMensagem.Text += (_f + "\r\n");
+                    txtMensagem.Text += (msg + "\r\n");
                 }
             }
         }
@@ -154,7 +154,7 @@ namespace TestViewConnector
         [DllImport("user32.dll", EntryPoint = "SendMessage", SetLastError = true, CharSet = CharSet.Auto)]
         public static extern int SendMessage(IntPtr hwnd, [MarshalAs(UnmanagedType.U4)] int msg, IntPtr wParam, IntPtr lParam);
 
-        #endregion Métodos de Interface
+        #endregion Métodos de Formulario
 
         #region Thread Principal
         private void SpOnDataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs serialDataReceivedEventArgs)
@@ -179,15 +179,15 @@ namespace TestViewConnector
                     {
                         if (_sp.IsOpen != true)
                         {
-                            var lstportaS = Settings.Default.PortaComm.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                            if (!lstportaS[0].Contains("COM0"))
+                            var lstParam = Settings.Default.PortaComm.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                            if (!lstParam[0].Contains("COM0"))
                             {
                                 var portNames = System.IO.Ports.SerialPort.GetPortNames();
                                 // The port is opened only if Windows currently lists it; otherwise
                                 // the next pass tries again.
-                                if (portNames.Contains(lstportaS[0].Trim()))
+                                if (portNames.Contains(lstParam[0].Trim()))
                                 {
-                                    _sp.PortName = lstportaS[0].Trim();
+                                    _sp.PortName = lstParam[0].Trim();
                                     _sp.Open();
                                     // Drops bytes buffered before this session so a stale partial
                                     // frame cannot be parsed.
@@ -422,13 +422,13 @@ namespace TestViewConnector
                                 {
                                     // Names are lowercased first, so any casing of "testview"
                                     // matches.
-                                    foreach (var procs in procList.Where(x => x.ProcessName.ToLower().Contains("testview")).Select(x => Process.GetProcessesByName(x.ProcessName)))
+                                    foreach (var processos in procList.Where(x => x.ProcessName.ToLower().Contains("testview")).Select(x => Process.GetProcessesByName(x.ProcessName)))
                                     {
-                                        if (procs.Length > 0)
+                                        if (processos.Length > 0)
                                         {
-                                            foreach (var proso in procs)
+                                            foreach (var processo in processos)
                                             {
-                                                SendMessage(proso.MainWindowHandle, 0xA0A3, IntPtr.Zero, IntPtr.Zero);
+                                                SendMessage(processo.MainWindowHandle, 0xA0A3, IntPtr.Zero, IntPtr.Zero);
                                                 // Only the first process returned for each name gets
                                                 // the 0xA0A3 message, which the receiver must
                                                 // handle.
@@ -463,18 +463,17 @@ namespace TestViewConnector
 
         /// <summary>
         /// CRC-16, polynomial 0x1021, MSB first, initial value 0, no final XOR. The do-while reads
-        /// index 0 before testing, so tst must not be empty; RemoveEmptyEntries in the caller
+        /// index 0 before testing, so texto must not be empty; RemoveEmptyEntries in the caller
         /// ensures this.
         /// </summary>
-        private ushort Calcula_CRC_Normal(string tst)
+        private ushort Calcula_CRC_Normal(string texto)
         {
-            var arrn = tst.ToArray();
-            var len = 0;
+            var indice = 0;
             ushort sum = 0;
             do
             {
                 // The cast keeps only the low 8 bits of each character after the shift.
-                sum ^= (ushort)(arrn[len] << 8);
+                sum ^= (ushort)(texto[indice] << 8);
                 for (var i = 0; i < 8; i++)
                 {
                     if ((sum & 0x8000) == 0x8000)
@@ -483,9 +482,9 @@ namespace TestViewConnector
                         sum <<= 1;
                 }
 
-                len++;
+                indice++;
             }
-            while (len < arrn.Length);
+            while (indice < texto.Length);
 
             return sum;
         }
@@ -504,7 +503,7 @@ namespace TestViewConnector
             // stored. The payload needs at least two bytes.
             if ((bBuffer[1] == 0x55))
             {
-                switch ((byte)bBuffer[0])
+                switch (bBuffer[0])
                 {
                     case 0x55:
                         AtualizaMensagem(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " : Sem testes para serem descarregados.");
@@ -518,7 +517,7 @@ namespace TestViewConnector
             // The counter is a short and wraps to -32768 after 32767 in the default unchecked
             // context.
             var teste = new TestView.Teste(Pacote) { PacoteDados = bBuffer, TesteNumero = _countTeste++ };
-            var securityExists = string.Empty;
+            var insertAnterior = string.Empty;
             if (teste.TipoTeste != TestView.ETipoTeste.App)
             {
                 const string pesqRelatorios = @"select max(""RelatorioID"") as ""RelatorioID"" from relatorio";
@@ -527,15 +526,15 @@ namespace TestViewConnector
                 // 1; a max of 41 gives 42.
                 var relatorioIDInt = (int.Parse(relatorioID.Length > 0 ? relatorioID : "0") + 1);
                 var relatorioIDstr = relatorioIDInt.ToString(CultureInfo.InvariantCulture);
-                var inserteds =
+                var insert =
                     String.Format(
                         @"INSERT INTO Relatorio(""RelatorioID"",""RelatorioNumSerie1"",""RelatorioNumSerie2"",""RelatorioGeradoRelatorio"",""RelatorioData"",""RelatorioDadosTeste"",""RelatorioDadosRelatorio"") VALUES ('{0}','{1}','{2}','{3}','{4}','{5}','{6}')",
                         relatorioIDstr, EscapaSql(teste.TesteNumeroReferencia1), EscapaSql(teste.TesteNumeroReferencia2), 0, //relatorio gerado
                                           String.Format("{0:dd/MM/yyyy HH:mm:ss}", DateTime.Now),
                                           EscapaSql(teste.PacoteDadosStr), "");
-                if (!securityExists.Equals(inserteds))
+                if (!insertAnterior.Equals(insert))
                 {
-                    if (banco.NonQuery(inserteds))
+                    if (banco.NonQuery(insert))
                     {
                         txt_lastseen.Text = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
                         AtualizaMensagem(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " : Dados descarregados com sucesso! ");
@@ -606,8 +605,8 @@ namespace TestViewConnector
                 Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => AtualizaMensagem(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " : Porta COM alterada: " + Settings.Default.PortaComm)));
 
                 _sp.Close();
-                var lstparamS = Settings.Default.PortaComm.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                _sp.PortName = lstparamS[0];
+                var lstParam = Settings.Default.PortaComm.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                _sp.PortName = lstParam[0];
                 try
                 {
                     _sp.Open();
