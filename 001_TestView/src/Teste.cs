@@ -56,12 +56,12 @@ namespace TestView
 				{
 					_lista.Add(b);
 				}
-				var teste = new StringBuilder();
+				var buffer = new StringBuilder();
 				foreach (var b in _lista)
 				{
-					teste.Append(b).Append(";");
+					buffer.Append(b).Append(";");
 				}
-				return teste.ToString();
+				return buffer.ToString();
 			}
 			set
 			{
@@ -207,17 +207,16 @@ namespace TestView
 				crc ^= _pacoteDados[i]; /* Exclusive OR the least significant byte with the LFSR */
 				for (int j = 0; j < 8; j++)
 				{
-					char mais_significativo;
-					mais_significativo = (char)(crc & 0x01);
+					char menos_significativo = (char)(crc & 0x01);
 					crc = (ushort)((crc >> 1) & 0x7FFF);
-					if (mais_significativo == 1)
+					if (menos_significativo == 1)
 						crc ^= 0x1021;
 				}
 			}
 
-			byte crcCalc = (byte)((crc >> 8) & 0xff);
-			byte crcLeitura = (byte)(crc & 0xff);
-			return (crcCalc == _pacoteDados[_pacoteDados.Length - 2] && crcLeitura == _pacoteDados[_pacoteDados.Length - 1]);
+			byte crcAlto = (byte)((crc >> 8) & 0xff);
+			byte crcBaixo = (byte)(crc & 0xff);
+			return (crcAlto == _pacoteDados[_pacoteDados.Length - 2] && crcBaixo == _pacoteDados[_pacoteDados.Length - 1]);
 
 		}
 
