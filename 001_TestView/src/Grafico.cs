@@ -165,7 +165,7 @@ namespace TestView
 
             Graphics g = Graphics.FromImage(_graficoBitmap);
 
-            Color forceColor = base.ForeColor;
+            Color foreColor = base.ForeColor;
             Color backColor = base.BackColor;
             // Each preset pairs a background with a contrasting text colour. Custom keeps the
             // control's own colours.
@@ -173,43 +173,43 @@ namespace TestView
             {
                 case Cor_Grafico.Black:
                     backColor = Color.Black;
-                    forceColor = Color.White;
+                    foreColor = Color.White;
                     break;
                 case Cor_Grafico.Blue:
                     backColor = Color.Blue;
-                    forceColor = Color.White;
+                    foreColor = Color.White;
                     break;
                 case Cor_Grafico.Gray:
                     backColor = Color.Gray;
-                    forceColor = Color.White;
+                    foreColor = Color.White;
                     break;
                 case Cor_Grafico.Green:
                     backColor = Color.Green;
-                    forceColor = Color.White;
+                    foreColor = Color.White;
                     break;
                 case Cor_Grafico.Magenta:
                     backColor = Color.Magenta;
-                    forceColor = Color.White;
+                    foreColor = Color.White;
                     break;
                 case Cor_Grafico.Red:
                     backColor = Color.Red;
-                    forceColor = Color.White;
+                    foreColor = Color.White;
                     break;
                 case Cor_Grafico.Violet:
                     backColor = Color.Violet;
-                    forceColor = Color.White;
+                    foreColor = Color.White;
                     break;
                 case Cor_Grafico.Yellow:
                     backColor = Color.Yellow;
-                    forceColor = Color.Goldenrod;
+                    foreColor = Color.Goldenrod;
                     break;
                 case Cor_Grafico.White:
                     backColor = Color.White;
-                    forceColor = Color.Black;
+                    foreColor = Color.Black;
                     break;
                 case Cor_Grafico.Custom:
                     backColor = base.BackColor;
-                    forceColor = base.ForeColor;
+                    foreColor = base.ForeColor;
                     break;
             }
             // Fills the whole client area so the border margin gets the chart colour too.
@@ -244,14 +244,13 @@ namespace TestView
                 // The line is clamped at MinY only, while the label shows the unclamped
                 // ValorRuimAbaixoDe.
                 var valor1 = (ValorRuimAbaixoDe < MinY ? MinY : ValorRuimAbaixoDe);
-                var valor = valor1;
                 // Pixels per volt. MaxY equal to MinY makes this infinite. With the defaults and
                 // distCeilY = 40, Height = 460, so z = 360 / 9 = 40, and 9.6 V sits at (15 - 9.6)
                 // * 40 + 50 + 1 = 267.
                 var z = (Height - 2.0f * Borda) / ((float)MaxY - (float)MinY);
 
                 PointF point1 = new PointF(Borda, ((MaxY - valor1) * z) + Borda + 1);
-                PointF point2 = new PointF((distCeilX * QtdePontosX) + Borda, ((MaxY - valor) * z) + Borda + 1);
+                PointF point2 = new PointF((distCeilX * QtdePontosX) + Borda, ((MaxY - valor1) * z) + Borda + 1);
 
                 g.SmoothingMode = SmoothingMode.HighQuality;
                 g.PixelOffsetMode = PixelOffsetMode.HighQuality;
@@ -281,7 +280,7 @@ namespace TestView
             SizeF sizeX = g.MeasureString(NomeEixoX, this.Font);
             // Clears any earlier transform so the text is placed in plain control coordinates.
             g.ResetTransform();
-            g.DrawString(NomeEixoX, this.Font, new SolidBrush(forceColor), ((ClientSize.Width - sizeX.Width) / 2.0f),
+            g.DrawString(NomeEixoX, this.Font, new SolidBrush(foreColor), ((ClientSize.Width - sizeX.Width) / 2.0f),
                 ClientSize.Height - (sizeX.Height + 2), StringFormat.GenericTypographic);
 
             //Escala Valores Eixo X
@@ -290,16 +289,16 @@ namespace TestView
             {
                 string label = Math.Round(divisionX * i + MinX, 0).ToString(CultureInfo.InvariantCulture);
                 SizeF labelSize = g.MeasureString(label, this.Font);
-                g.DrawString(label, Font, new SolidBrush(forceColor),
+                g.DrawString(label, Font, new SolidBrush(foreColor),
                     (distCeilX * i + Borda) - (labelSize.Width / 2), ClientSize.Height - Borda + (labelSize.Height / 2), StringFormat.GenericTypographic);
             }
 
             //Nomeclatura do eixo Y
-            SizeF size0 = g.MeasureString(NomeEixoY, this.Font);
+            SizeF sizeY = g.MeasureString(NomeEixoY, this.Font);
             // After a -90 degree rotation a point (x, y) lands at (y, -x). So this draws at x = 2,
             // centred vertically, with the text reading upward.
             g.RotateTransform(-90);
-            g.DrawString(NomeEixoY, Font, new SolidBrush(forceColor), -((ClientSize.Height + size0.Width) / 2), 2, StringFormat.GenericTypographic);
+            g.DrawString(NomeEixoY, Font, new SolidBrush(foreColor), -((ClientSize.Height + sizeY.Width) / 2), 2, StringFormat.GenericTypographic);
             g.ResetTransform();
 
             //Escala Valores Eixo Y
@@ -308,14 +307,14 @@ namespace TestView
             {
                 string label = Math.Round(divisionY * i + MinY, 1).ToString("0.0");
                 SizeF labelSize = g.MeasureString(label, Font);
-                g.DrawString(label, Font, new SolidBrush(forceColor), (Borda - labelSize.Width) - 2,
+                g.DrawString(label, Font, new SolidBrush(foreColor), (Borda - labelSize.Width) - 2,
                     (distCeilY * (QtdePontosY - i)) + Borda - (labelSize.Height / 2), StringFormat.GenericTypographic);
             }
 
             //Texto superior Tensão Lida
             SizeF label1Size = g.MeasureString("Tensão Lida [V]", this.Font);
             g.ResetTransform();
-            g.DrawString("Tensão Lida [V]", Font, new SolidBrush(forceColor), ((ClientSize.Width - label1Size.Width) / 2), label1Size.Height / 5,
+            g.DrawString("Tensão Lida [V]", Font, new SolidBrush(foreColor), ((ClientSize.Width - label1Size.Width) / 2), label1Size.Height / 5,
                 StringFormat.GenericTypographic);
 
             //Escala superior dos valores lidos
@@ -332,7 +331,7 @@ namespace TestView
                     g.SmoothingMode = SmoothingMode.AntiAlias;
                     g.PixelOffsetMode = PixelOffsetMode.HighQuality;
                     SizeF labelSize1 = g.MeasureString(label, Font);
-                    g.DrawString(label, Font, new SolidBrush(forceColor),
+                    g.DrawString(label, Font, new SolidBrush(foreColor),
                         (distCeilX * i + Borda) - (labelSize1.Width / 2.0f), 1.1f * labelSize1.Height, StringFormat.GenericTypographic);
 
                     if (HabilitaLinhaX)
@@ -373,7 +372,7 @@ namespace TestView
                                 : Pontos1[i + 1] < ValorBomAte
                                     ? new Pen(CorLinhaGraficoBom, 2)
                                     : new Pen(CorLinhaGraficoOtimo, 2))
-                        : new Pen(forceColor, 2);
+                        : new Pen(foreColor, 2);
 
                     g.SmoothingMode = SmoothingMode.HighQuality;
                     g.PixelOffsetMode = PixelOffsetMode.HighQuality;
@@ -404,7 +403,7 @@ namespace TestView
                             : Pontos2[i + 1] < ValorBomAte
                                 ? new Pen(CorLinhaGraficoBom, 2)
                                 : new Pen(CorLinhaGraficoOtimo, 2))
-                    : new Pen(forceColor, 2);
+                    : new Pen(foreColor, 2);
 
                     // The dashed pen keeps the second series apart from the solid first one where
                     // they overlap.
