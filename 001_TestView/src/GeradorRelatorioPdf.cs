@@ -54,7 +54,7 @@ namespace TestView
 
             // The file name is the report name followed by the battery reference in brackets, e.g.
             // Filename "T01" and Bateria "123" give "T01[123].pdf" inside diretorio.
-            string nomeArquivo = Path.Combine(diretorio, $"{_dados.Filename + "[" + _dados.Cliente.Bateria + "]"}.pdf");
+            string nomeArquivo = Path.Combine(diretorio, $"{_dados.Filename}[{_dados.Cliente.Bateria}].pdf");
 
             //No caso de arquivo existente
             if (File.Exists(nomeArquivo))
@@ -167,7 +167,7 @@ namespace TestView
             double imgHeight = DrawFormXObject(gfx, _dados.GraficoBat1, 500, _posicaoY);
             // An empty BateriaAh prints "- Ah". The comma becomes a dot to match the
             // InvariantCulture numbers below, e.g. "60,5" prints "60.5 Ah".
-            stringFormatPdf.Texto = $"Ah INFORMADO:        {((testeBateria ? (_dados.Cliente.BateriaAh == "" ? "-" : _dados.Cliente.BateriaAh.ToString().Replace(',', '.')) : "-") + " Ah"),-20}";
+            stringFormatPdf.Texto = $"Ah INFORMADO:        {((testeBateria ? (_dados.Cliente.BateriaAh == "" ? "-" : _dados.Cliente.BateriaAh.Replace(',', '.')) : "-") + " Ah"),-20}";
             DrawText(gfx, stringFormatPdf);
 
             stringFormatPdf.Texto = $"CORRENTE DE TESTE:   {((testeBateria ? dados.CorrenteTesteBat1.ToString(CultureInfo.InvariantCulture) : "-") + " A"),-20}";
@@ -288,7 +288,7 @@ namespace TestView
             // mA".
             stringFormatPdf.Texto = $"CORRENTE FUGA:  {((testeCF ? dados.CorrenteFuga > 500 ? "SOBRECORRENTE" : dados.CorrenteFuga.ToString(CultureInfo.InvariantCulture) : "-") + " mA"),-20}";
             DrawText(gfx, stringFormatPdf);
-            stringFormatPdf.Texto = $"Ah INFORMADO:   {((testeCF ? (_dados.Cliente.BateriaAh == "" ? "-" : _dados.Cliente.BateriaAh.ToString().Replace(',', '.')) : "-") + " Ah"),-20}";
+            stringFormatPdf.Texto = $"Ah INFORMADO:   {((testeCF ? (_dados.Cliente.BateriaAh == "" ? "-" : _dados.Cliente.BateriaAh.Replace(',', '.')) : "-") + " Ah"),-20}";
             DrawText(gfx, stringFormatPdf);
             int diasCorrenteFuga = 0;
             // Days are computed only when the leakage test counts and the Ah value entered is a
@@ -300,7 +300,7 @@ namespace TestView
                 //A energia extraída da bateria em vinte e quatro horas para a vida útil será de 0,024 Ah x (Ah/2.5) sendo assim, o tempo aproximado de descarga completa será calculado pela equação a seguir: 
                 //T(dias) = Ah/2.5/0,024 x I
                 float ah = (float)ahInformado;
-                float correnteFuga = (float)Convert.ToDouble(_dados.ResultadoTeste.Dados.CorrenteFuga);
+                float correnteFuga = _dados.ResultadoTeste.Dados.CorrenteFuga;
                 // Example: 60 Ah and 10 mA give (60/2.5)/(10*0.024) = 24/0.24 = 100 days. A zero
                 // current gives +Infinity, which the cap below turns into 180.
                 float dias = (ah / 2.5f) / (correnteFuga * 0.024f);
@@ -353,8 +353,7 @@ namespace TestView
             // Page rectangle minus the margins, used by the footer rows at the page bottom.
             XRect layoutRectangle = new XRect(new XPoint(), gfx.PageSize);
             layoutRectangle.Inflate(-BordaX, -BordaY);
-            PdfFontEncoding winEncoding = PdfFontEncoding.WinAnsi; 
-            XPdfFontOptions fontOptions = new XPdfFontOptions(winEncoding, PdfFontEmbedding.Always);
+            XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always);
 
             try
             {
@@ -363,14 +362,14 @@ namespace TestView
                 // the footer, and leaves _posicaoY unchanged.
                 XImage img = ParaXImage(Imagens.Base64ToImage(Settings.Default.Logotipo) ?? Resources.Logotipo_default);
                 // The logo is 60x60 at (20,20); the header text starts at x=100, to its right.
-                gfx.DrawImage(img, new XRect(BordaX, 20, 60, 60));
+                gfx.DrawImage(img, new XRect(BordaX, BordaY, 60, 60));
 
                 XFont fontNome = new XFont(TipoFonte, 16, XFontStyleEx.Bold, fontOptions);
-                gfx.DrawString($"{_dados.Concessionaria.Nome?.Trim(),-50} ", fontNome, XBrushes.Black, 20 + 80, 40);
+                gfx.DrawString($"{_dados.Concessionaria.Nome?.Trim(),-50} ", fontNome, XBrushes.Black, BordaX + 80, 40);
                 XFont fontDados = new XFont(TipoFonte, 9, XFontStyleEx.Regular, fontOptions);
-                gfx.DrawString($"CONTATO:  {_dados.Concessionaria.Contato,-50} \t FONE:    {_dados.Concessionaria.Telefone,-50}", fontDados, XBrushes.Black, 20 + 80, 40 + 20);
-                gfx.DrawString($"ENDEREÇO: {_dados.Concessionaria.Endereco,-50} \t CELULAR: {_dados.Concessionaria.Celular,-50}", fontDados, XBrushes.Black, 20 + 80, 40 + 35);
-                gfx.DrawString($"TÉCNICO:  {_dados.Concessionaria.Tecnico,-50}", fontDados, XBrushes.Black, 20 + 80, 40 + 50);
+                gfx.DrawString($"CONTATO:  {_dados.Concessionaria.Contato,-50} \t FONE:    {_dados.Concessionaria.Telefone,-50}", fontDados, XBrushes.Black, BordaX + 80, 40 + 20);
+                gfx.DrawString($"ENDEREÇO: {_dados.Concessionaria.Endereco,-50} \t CELULAR: {_dados.Concessionaria.Celular,-50}", fontDados, XBrushes.Black, BordaX + 80, 40 + 35);
+                gfx.DrawString($"TÉCNICO:  {_dados.Concessionaria.Tecnico,-50}", fontDados, XBrushes.Black, BordaX + 80, 40 + 50);
 
 
                 #region Título 
@@ -378,11 +377,11 @@ namespace TestView
                 XFont titleFont = new XFont(TipoFonte, 20, XFontStyleEx.Bold);
 
                 // 105 points, below the last header line, whose baseline is at 90.
-                _posicaoY = 20 + 80 + 5;
+                _posicaoY = BordaY + 80 + 5;
                 gfx.DrawLine(XPens.Black, BordaX, _posicaoY, gfx.PageSize.Width - BordaX, _posicaoY);
                 _posicaoY = _posicaoY + 4;
                 gfx.DrawString(title, titleFont, XBrushes.Black,
-                    new XRect(BordaX, (float)_posicaoY, (float)gfx.PageSize.Width - BordaX, (float)_posicaoY),
+                    new XRect(BordaX, _posicaoY, gfx.PageSize.Width - BordaX, _posicaoY),
                     XStringFormats.TopCenter);
                 // Moves below the title by the font height before drawing the lower rule.
                 _posicaoY = _posicaoY + titleFont.GetHeight();
@@ -408,7 +407,7 @@ namespace TestView
                 gfx.DrawString($"Relatório gerado em: {DateTime.Now,-20}", font, XBrushes.Black, layoutRectangle, format);
 
                 // Moves the second footer row 9 points lower, below the first.
-                layoutRectangle.Offset(0, 9 * 1);
+                layoutRectangle.Offset(0, 9);
                 font = new XFont(TipoFonte, 7);
                 format = new XStringFormat { Alignment = XStringAlignment.Near, LineAlignment = XLineAlignment.Far };
                 gfx.DrawString("Exemplo Sistemas S.A.", font, XBrushes.Black, layoutRectangle, format);
@@ -471,9 +470,9 @@ namespace TestView
         {
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi , PdfFontEmbedding.Always);
             XFont fontCampo = new XFont(TipoFonte, 7, XFontStyleEx.Regular, fontOptions);
-            double heigh = fontCampo.GetHeight();
+            double height = fontCampo.GetHeight();
             gfx.DrawString(valor, fontCampo, XBrushes.Black, BordaX, _posicaoY);
-            _posicaoY = _posicaoY + heigh * 1.1;
+            _posicaoY = _posicaoY + height * 1.1;
             // Lets the form process pending messages between lines.
             Application.DoEvents();
         }
@@ -486,16 +485,15 @@ namespace TestView
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always);
             XFont fontCampo = new XFont(valor.FonteCampo.FontFamily.Name, valor.FonteCampo.Size, (XFontStyleEx)valor.FonteCampo.Style, fontOptions);
             XFont fontValor = new XFont(valor.FonteValor.FontFamily.Name, valor.FonteValor.Size, (XFontStyleEx)valor.FonteValor.Style, fontOptions);
-            double heigh = fontCampo.GetHeight();
+            double height = fontCampo.GetHeight();
 
             // Empty pieces are dropped, so "" produces no columns and leading or doubled tabs add
             // none.
             string[] result = valor.Texto.Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
 
-            float pagePadding = 20;
             // Columns share the page width minus 40 points equally, e.g. two columns on a page of
             // width W start (W-40)/2 apart.
-            float spaceAvailable =(float)(gfx.PdfPage.Width - pagePadding - pagePadding) / result.Length;
+            float spaceAvailable =(float)(gfx.PdfPage.Width - BordaX - BordaX) / result.Length;
 
             float posicaoX = BordaX;
             // Split(':') keeps only the text between the first and second colon as the value.
@@ -511,7 +509,7 @@ namespace TestView
 
 
             // The advance follows the label font's height, not the value font's.
-            _posicaoY = _posicaoY + heigh;
+            _posicaoY = _posicaoY + height;
             Application.DoEvents();
         }
 
@@ -523,9 +521,9 @@ namespace TestView
             XPdfFontOptions fontOptions = new XPdfFontOptions(PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always);
             // Section titles are 11 pt bold and advance by exactly one font height.
             XFont fontCampo = new XFont(TipoFonte, 11, XFontStyleEx.Bold, fontOptions);
-            double heigh = fontCampo.GetHeight();
+            double height = fontCampo.GetHeight();
             gfx.DrawString(valor, fontCampo, XBrushes.Black, BordaX, _posicaoY);
-            _posicaoY = _posicaoY + heigh;
+            _posicaoY = _posicaoY + height;
             Application.DoEvents();
         }
     }
