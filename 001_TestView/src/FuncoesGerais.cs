@@ -18,8 +18,7 @@ namespace TestView
             int x = 0;
             int y = 0;
             Graphics g = cnt.CreateGraphics();
-            Bitmap bmp;
-            bmp = new Bitmap(cnt.Width, cnt.Height, g);
+            Bitmap bmp = new Bitmap(cnt.Width, cnt.Height, g);
             g.Dispose();
 
             Graphics gg = Graphics.FromImage(bmp);
