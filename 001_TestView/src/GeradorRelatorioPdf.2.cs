@@ -455,11 +455,11 @@ namespace TestView
 
         private void DrawTitle(XGraphics gfx, string title)
         {
-            // r1 is the page inset by the borders; its bottom edge anchors the footer, which is
-            // drawn with bottom alignment.
-            var r1 = new XRect(new XPoint(), gfx.PageSize);
-            r1.Inflate(-BordaX, -BordaY);
-            var fo = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.None);
+            // layoutRectangle is the page inset by the borders; its bottom edge anchors the footer,
+            // which is drawn with bottom alignment.
+            var layoutRectangle = new XRect(new XPoint(), gfx.PageSize);
+            layoutRectangle.Inflate(-BordaX, -BordaY);
+            var fontOptions = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.None);
 
             try
             {
@@ -470,24 +470,22 @@ namespace TestView
                 gfx.DrawImage(image, new Rectangle(20, 20, 60, 60));
                 #endregion
 
-                var font = new XFont(TipoFonte, 16, XFontStyle.Bold, fo);
+                var fontNome = new XFont(TipoFonte, 16, XFontStyle.Bold, fontOptions);
                 // The workshop name and details are placed at fixed coordinates beside the 60x60
                 // logo, starting at x = 100.
-                gfx.DrawString(string.Format("{0,-50} ", _dados.Concessionaria.Nome?.Trim()), font, XBrushes.Black, 100, 40);
-                var font1 = new XFont(TipoFonte, 9, XFontStyle.Regular, fo);
+                gfx.DrawString(string.Format("{0,-50} ", _dados.Concessionaria.Nome?.Trim()), fontNome, XBrushes.Black, 100, 40);
+                var fontDados = new XFont(TipoFonte, 9, XFontStyle.Regular, fontOptions);
                 gfx.DrawString(
                     string.Format("CONTATO:  {0,-50} \t FONE:    {1,-50}", _dados.Concessionaria.Contato,
-                                  _dados.Concessionaria.Telefone), font1, XBrushes.Black, 100, 60);
+                                  _dados.Concessionaria.Telefone), fontDados, XBrushes.Black, 100, 60);
                 gfx.DrawString(
                     string.Format("ENDEREÇO: {0,-50} \t CELULAR: {1,-50}", _dados.Concessionaria.Endereco,
-                                  _dados.Concessionaria.Celular), font1, XBrushes.Black, 100, 75);
+                                  _dados.Concessionaria.Celular), fontDados, XBrushes.Black, 100, 75);
                 gfx.DrawString(
                     string.Format("TÉCNICO:  {0,-50}",
-                                  _dados.Concessionaria.Tecnico), font1, XBrushes.Black, 100, 90);
+                                  _dados.Concessionaria.Tecnico), fontDados, XBrushes.Black, 100, 90);
 
-                // ReSharper disable once JoinDeclarationAndInitializer
-                XFont font3;
-                font3 = new XFont(TipoFonte, 20, XFontStyle.Bold);
+                var font = new XFont(TipoFonte, 20, XFontStyle.Bold);
                 // The title block starts at a fixed Y of 105, just below the header, and resets
                 // any earlier position.
                 _posicaoY = 105;
@@ -495,32 +493,32 @@ namespace TestView
                 _posicaoY += 4;
                 // The title is centred between two rules, and Y then advances by the font height
                 // so the second rule sits below the text.
-                gfx.DrawString(title, font3, XBrushes.Black, new RectangleF(BordaX, (float)_posicaoY, (float)gfx.PageSize.Width - BordaX, (float)_posicaoY), XStringFormats.TopCenter);
-                _posicaoY += font3.GetHeight(gfx);
+                gfx.DrawString(title, font, XBrushes.Black, new RectangleF(BordaX, (float)_posicaoY, (float)gfx.PageSize.Width - BordaX, (float)_posicaoY), XStringFormats.TopCenter);
+                _posicaoY += font.GetHeight(gfx);
                 gfx.DrawLine(XPens.Black, BordaX, _posicaoY, gfx.PageSize.Width - BordaX, _posicaoY);
 
                 _posicaoY += 12;
-                r1.Offset(0, 0);
-                font3 = new XFont(TipoFonte, 7);
+                layoutRectangle.Offset(0, 0);
+                font = new XFont(TipoFonte, 7);
                 var format = new XStringFormat { Alignment = XStringAlignment.Near, LineAlignment = XLineAlignment.Far };
-                gfx.DrawString("Criado com TestView REV: " + Application.ProductVersion, font3, XBrushes.Black, r1, format);
-                font3 = new XFont(TipoFonte, 7);
+                gfx.DrawString("Criado com TestView REV: " + Application.ProductVersion, font, XBrushes.Black, layoutRectangle, format);
+                font = new XFont(TipoFonte, 7);
                 format.Alignment = XStringAlignment.Center;
                 // The first count is taken while the page is being drawn; with a single AddPage
                 // call before drawing, this reads "Página: 1 de 1".
-                gfx.DrawString("Página: " + _sDocument.PageCount.ToString(CultureInfo.InvariantCulture) + " de " + _sDocument.Pages.Count.ToString(CultureInfo.InvariantCulture), font3, XBrushes.Black, r1, format);
+                gfx.DrawString("Página: " + _sDocument.PageCount.ToString(CultureInfo.InvariantCulture) + " de " + _sDocument.Pages.Count.ToString(CultureInfo.InvariantCulture), font, XBrushes.Black, layoutRectangle, format);
                 format.Alignment = XStringAlignment.Far;
-                gfx.DrawString(string.Format("Relatório gerado em: {0,-20}", DateTime.Now), font3, XBrushes.Black, r1, format);
+                gfx.DrawString(string.Format("Relatório gerado em: {0,-20}", DateTime.Now), font, XBrushes.Black, layoutRectangle, format);
                 // Moves down 9 points so the second footer line is drawn below the first one.
-                r1.Offset(0, 9);
-                font3 = new XFont(TipoFonte, 7);
+                layoutRectangle.Offset(0, 9);
+                font = new XFont(TipoFonte, 7);
                 format = new XStringFormat { Alignment = XStringAlignment.Near, LineAlignment = XLineAlignment.Far };
-                gfx.DrawString("Empresa Exemplo S.A.", font3, XBrushes.Black, r1, format);
-                font3 = new XFont(TipoFonte, 7);
+                gfx.DrawString("Empresa Exemplo S.A.", font, XBrushes.Black, layoutRectangle, format);
+                font = new XFont(TipoFonte, 7);
                 format.Alignment = XStringAlignment.Center;
-                gfx.DrawString("www.empresa-exemplo.example", font3, XBrushes.Black, r1, format);
+                gfx.DrawString("www.empresa-exemplo.example", font, XBrushes.Black, layoutRectangle, format);
                 format.Alignment = XStringAlignment.Far;
-                gfx.DrawString(string.Format("Copyright© Empresa Exemplo 2012 - {0:yyyy}", DateTime.Now), font3, XBrushes.Black, r1, format);
+                gfx.DrawString(string.Format("Copyright© Empresa Exemplo 2012 - {0:yyyy}", DateTime.Now), font, XBrushes.Black, layoutRectangle, format);
 
 
             }
@@ -544,18 +542,17 @@ namespace TestView
             var img = (XImage)(new Bitmap(bmp));
             // Converts pixels to points at the image DPI and then halves the result. For example,
             // 400 px at 96 dpi gives 400*72/96*0.5 = 150 pt. Both sizes use HorizontalResolution.
-            var altura = (img.PixelWidth * 72 / img.HorizontalResolution) * 0.5;
-            var largura = (img.PixelHeight * 72 / img.HorizontalResolution) * 0.5;
-            // Despite its name, altura holds the drawn width here. If the image would pass the
-            // page edge minus 20 points, x is moved left so it fits.
-            if ((x + altura + 20) > gfx.PageSize.Width)
+            var largura = (img.PixelWidth * 72 / img.HorizontalResolution) * 0.5;
+            var altura = (img.PixelHeight * 72 / img.HorizontalResolution) * 0.5;
+            // If the image would pass the page edge minus 20 points, x is moved left so it fits.
+            if ((x + largura + 20) > gfx.PageSize.Width)
             {
-                x = gfx.PageSize.Width - (altura + 20);
+                x = gfx.PageSize.Width - (largura + 20);
             }
 
-            gfx.DrawImage(img, x, y, altura, largura);
-            // Returns the drawn height (largura), which the caller adds to the section's start Y.
-            return largura;
+            gfx.DrawImage(img, x, y, largura, altura);
+            // Returns the drawn height, which the caller adds to the section's start Y.
+            return altura;
         }
 
         /// <summary>
@@ -566,12 +563,10 @@ namespace TestView
         private void DrawText(XGraphics gfx, string valor)
         {
 
-            var fo = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.None);
-            // ReSharper disable once JoinDeclarationAndInitializer
-            XFont font2;
-            font2 = new XFont(TipoFonte, 7, XFontStyle.Regular, fo);
-            var h = font2.GetHeight(gfx);
-            gfx.DrawString(valor, font2, XBrushes.Black, BordaX, _posicaoY);
+            var fontOptions = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.None);
+            var fontCampo = new XFont(TipoFonte, 7, XFontStyle.Regular, fontOptions);
+            var h = fontCampo.GetHeight(gfx);
+            gfx.DrawString(valor, fontCampo, XBrushes.Black, BordaX, _posicaoY);
             // The 10% extra line spacing keeps 7 pt lines from touching.
             _posicaoY += h * 1.1;
             // DoEvents keeps the window responsive while the page is being drawn.
@@ -586,25 +581,25 @@ namespace TestView
         /// <param name="valor"></param>
         private void DrawText(XGraphics gfx, StringFormatPdf valor)
         {
-            var fo = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.None);
-            var fontNote = new XFont(valor.FonteCampo.FontFamily, valor.FonteCampo.Size, (XFontStyle)valor.FonteCampo.Style, fo);
-            var fontValue = new XFont(valor.FonteValor.FontFamily, valor.FonteValor.Size, (XFontStyle)valor.FonteValor.Style, fo);
+            var fontOptions = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.None);
+            var fontCampo = new XFont(valor.FonteCampo.FontFamily, valor.FonteCampo.Size, (XFontStyle)valor.FonteCampo.Style, fontOptions);
+            var fontValor = new XFont(valor.FonteValor.FontFamily, valor.FonteValor.Size, (XFontStyle)valor.FonteValor.Style, fontOptions);
 
-            var h = fontNote.GetHeight(gfx);
+            var h = fontCampo.GetHeight(gfx);
             // Each tab-separated segment gets an equal share of the width between the borders. For
             // example, on a 595 pt page with two segments, each is (595-40)/2 = 277.5 pt wide.
             var texto = valor.Texto.Split(new[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
             var width = (float)(((double)gfx.PdfPage.Width - (BordaX * 2)) / texto.Length);
-            float y = BordaX;
-            // Each segment is split on ':' and needs at least one colon, because xy[1] is read.
+            float posicaoX = BordaX;
+            // Each segment is split on ':' and needs at least one colon, because item[1] is read.
             // Any text after a second colon is dropped.
-            foreach (var xy in texto.Select(x => x.Trim().Split(':')))
+            foreach (var item in texto.Select(x => x.Trim().Split(':')))
             {
-                gfx.DrawString(xy[0] + ":", fontNote, new XSolidBrush(valor.FonteCampoCor), y, _posicaoY);
+                gfx.DrawString(item[0] + ":", fontCampo, new XSolidBrush(valor.FonteCampoCor), posicaoX, _posicaoY);
                 // The value is drawn right after the measured width of the label and its colon, so
                 // labels of different lengths never overlap their values.
-                gfx.DrawString(xy[1], fontValue, new XSolidBrush(valor.FonteValorCor), (y + (float)gfx.MeasureString(xy[0] + ":", fontNote).Width), _posicaoY);
-                y += width;
+                gfx.DrawString(item[1], fontValor, new XSolidBrush(valor.FonteValorCor), (posicaoX + (float)gfx.MeasureString(item[0] + ":", fontCampo).Width), _posicaoY);
+                posicaoX += width;
             }
 
             // Advances by the label font's height even when the value font is larger, such as the
@@ -616,12 +611,10 @@ namespace TestView
         private void DrawTextTitle(XGraphics gfx, string valor)
         {
 
-            var fo = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.None);
-            // ReSharper disable once JoinDeclarationAndInitializer
-            XFont font2;
-            font2 = new XFont(TipoFonte, 11, XFontStyle.Bold, fo);
-            var h = font2.GetHeight(gfx);
-            gfx.DrawString(valor, font2, XBrushes.Black, BordaX, _posicaoY);
+            var fontOptions = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.None);
+            var fontCampo = new XFont(TipoFonte, 11, XFontStyle.Bold, fontOptions);
+            var h = fontCampo.GetHeight(gfx);
+            gfx.DrawString(valor, fontCampo, XBrushes.Black, BordaX, _posicaoY);
             // Section titles add no extra spacing, so the first line of the section follows
             // directly below the title.
             _posicaoY += h;
