@@ -55,7 +55,7 @@ namespace TestView
 
 			for (i = 0; i < (_pacoteDados.Length - 2); i++)
 			{
-				crc ^= (ushort)(_pacoteDados[i]);
+				crc ^= _pacoteDados[i];
 				for (j = 0; j < 8; j++)
 				{
 					doCrc = (char)(crc & 0x0001);
@@ -105,15 +105,15 @@ namespace TestView
 			get
 			{
 				_lista.Clear();
-				foreach (byte pacote in _pacoteDados ?? new byte[0])
+				foreach (byte b in _pacoteDados ?? new byte[0])
 				{
-					_lista.Add(pacote);
+					_lista.Add(b);
 				}
 
 				StringBuilder buffer = new StringBuilder();
-				foreach(byte l in _lista)
+				foreach(byte b in _lista)
 				{
-					buffer.Append(l).Append(";");
+					buffer.Append(b).Append(";");
 				}
 
 				return buffer.ToString();
@@ -197,7 +197,7 @@ namespace TestView
 		{
 			// Only the two battery status texts fill the format placeholders {0} and {1}; a
 			// literal brace in the other parts would break String.Format.
-			string retorno = String.Format(
+			return String.Format(
 				TesteNumero.ToString(CultureInfo.InvariantCulture) + ";" +
 				TesteNumeroReferencia1.ToString("000000") + ";" +
 				TesteNumeroReferencia2.ToString("000000") + ";" +
@@ -221,8 +221,6 @@ namespace TestView
 				Enum.GetName(typeof(ETipoTeste), TipoTeste),
 				Enum.GetName(typeof(ETipoNorma), NormaBat1)
 			);
-
-			return retorno;
 		}
 
 		/// <summary>
@@ -233,11 +231,11 @@ namespace TestView
 		{
 			switch (norma)
 			{
-				case ETipoNorma.SAE: return (short)((float)corrente / 2f);
-				case ETipoNorma.ABNT: return (short)((float)corrente * 3f);
-				case ETipoNorma.DIN: return (short)((float)corrente / 0.56f / 2f);
-				case ETipoNorma.EN: return (short)((float)corrente / 0.92f / 2f);
-				case ETipoNorma.IEC: return (short)((float)corrente / 0.65f / 2f);
+				case ETipoNorma.SAE: return (short)(corrente / 2f);
+				case ETipoNorma.ABNT: return (short)(corrente * 3f);
+				case ETipoNorma.DIN: return (short)(corrente / 0.56f / 2f);
+				case ETipoNorma.EN: return (short)(corrente / 0.92f / 2f);
+				case ETipoNorma.IEC: return (short)(corrente / 0.65f / 2f);
 				default: return 0;
 			}
 		}
@@ -256,8 +254,8 @@ namespace TestView
 			NormaBat1 = (ETipoNorma)_pacoteDados[6];												// Norma [6]
 			Ccabat1 = (short)(_pacoteDados[7] | (_pacoteDados[8] << 8) & 0xFF00);					// CCA [7,8]
 			// Signed hundredths of a volt: bytes 0xE2,0x04 give 0x04E2 = 1250, so 12.50 V.
-			TensaoInicialBateria1 = (float)((short)(_pacoteDados[9] | (_pacoteDados[10] << 8) & 0xFF00) / 100f);	// Tensão Inicial [9,10]
-			TensaoFinalBateria1 = (float)((short)(_pacoteDados[11] | (_pacoteDados[12] << 8) & 0xFF00) / 100f);	// Tensão Final [11,12]
+			TensaoInicialBateria1 = (short)(_pacoteDados[9] | (_pacoteDados[10] << 8) & 0xFF00) / 100f;	// Tensão Inicial [9,10]
+			TensaoFinalBateria1 = (short)(_pacoteDados[11] | (_pacoteDados[12] << 8) & 0xFF00) / 100f;	// Tensão Final [11,12]
 			// Raw samples are single bytes in tenths of a volt (125 becomes 12.5 V); first and
 			// last are then replaced by the precise start and end voltages.
 			Array.Copy(_pacoteDados, 13, TensaoTesteBateria1, 0, (int)EValoresFixos.QTDE_TESTES); // [13...28]
@@ -271,8 +269,8 @@ namespace TestView
 			TesteNumeroReferencia2 = (ushort)(_pacoteDados[30] | (_pacoteDados[31] << 8) & 0xFF00);	// Num Teste Ref Bat 2 {30,31}
 			NormaBat2 = (ETipoNorma)_pacoteDados[32];												// Norma [32]
 			Ccabat2 = (short)(_pacoteDados[33] | (_pacoteDados[34] << 8) & 0xFF00);					// CCA [33,34]
-			TensaoInicialBateria2 = (float)((short)(_pacoteDados[35] | (_pacoteDados[36] << 8) & 0xFF00) / 100f);	// Tensão Inicial [35,36]
-			TensaoFinalBateria2 = (float)((short)(_pacoteDados[37] | (_pacoteDados[38] << 8) & 0xFF00) / 100f);	// Tensão Final [37,38]
+			TensaoInicialBateria2 = (short)(_pacoteDados[35] | (_pacoteDados[36] << 8) & 0xFF00) / 100f;	// Tensão Inicial [35,36]
+			TensaoFinalBateria2 = (short)(_pacoteDados[37] | (_pacoteDados[38] << 8) & 0xFF00) / 100f;	// Tensão Final [37,38]
 			Array.Copy(_pacoteDados, 39, TensaoTesteBateria2, 0, (int)EValoresFixos.QTDE_TESTES); // [39...54]
 			for (int i = 0; i < TensaoTesteBateria2.Length; i++)
 				TensaoTesteBateria2[i] /= 10.0f;
@@ -281,17 +279,17 @@ namespace TestView
 			CorrenteTesteBat2 = CalculaCorrenteTeste(Ccabat2, NormaBat2);
 
 			StatusAlternador.SetStatus = _pacoteDados[55];																// Status Alternador [55]
-			TensaoInicialAlternador = (float)((short)(_pacoteDados[56] | (_pacoteDados[57] << 8) & 0xFF00) / 100f);	// Tensão Inicial Alternador [56,57]
-			TensaoFinalAlternador = (float)((short)(_pacoteDados[58] | (_pacoteDados[59] << 8) & 0xFF00) / 100f);		// Tensão Final Alternador [58,59]
+			TensaoInicialAlternador = (short)(_pacoteDados[56] | (_pacoteDados[57] << 8) & 0xFF00) / 100f;	// Tensão Inicial Alternador [56,57]
+			TensaoFinalAlternador = (short)(_pacoteDados[58] | (_pacoteDados[59] << 8) & 0xFF00) / 100f;		// Tensão Final Alternador [58,59]
 			CorrenteFinalAlternador = (short)(_pacoteDados[60] | (_pacoteDados[61] << 8) & 0xFF00);						// Corrente Final Alternador [60,61]
 			ResultadoTipoAlternador = (ETipoResultado)_pacoteDados[62];													// Tipo Resultado do Alternador [62]
 
 			StatusEqEletrico.SetStatus = _pacoteDados[63];																// Status Equipamentos Elétricos [63]
 			// Unlike the other voltages this one is not divided by 100, so it stays in raw units.
-			TensaoInicialBalancoConsumo = (float)(short)(_pacoteDados[64] | (_pacoteDados[65] << 8) & 0xFF00);			// Tensão Inicial Balanço Consumo [64,65]
+			TensaoInicialBalancoConsumo = (short)(_pacoteDados[64] | (_pacoteDados[65] << 8) & 0xFF00);			// Tensão Inicial Balanço Consumo [64,65]
 			// Not cast to short, so values read as unsigned 0..65535 before scaling.
-			TensaoConsumidorDesligadoBalancoConsumo = (float)(_pacoteDados[66] | (_pacoteDados[67] << 8) & 0xFF00) / 100.0f; // Tensão Desligado [66,67]
-			TensaoConsumidorLigadoBalancoConsumo = (float)(_pacoteDados[68] | (_pacoteDados[69] << 8) & 0xFF00) / 100.0f; // Tensão Ligado [68,69]
+			TensaoConsumidorDesligadoBalancoConsumo = (_pacoteDados[66] | (_pacoteDados[67] << 8) & 0xFF00) / 100.0f; // Tensão Desligado [66,67]
+			TensaoConsumidorLigadoBalancoConsumo = (_pacoteDados[68] | (_pacoteDados[69] << 8) & 0xFF00) / 100.0f; // Tensão Ligado [68,69]
 			Array.Copy(_pacoteDados, 70, TensaoTesteConsumidorLigados, 0, (int)EValoresFixos.QTDE_TESTES); // [70...85]
 			// Status byte [2] must already be decoded, since the divisor depends on the 12/24 V
 			// flag: 24 V samples use fifths of a volt, 12 V use tenths.
