@@ -40,12 +40,12 @@ namespace TestView
                 using (FbConnection conn = new FirebirdSql.Data.FirebirdClient.FbConnection(Csb.ToString()))
                 {
                     FbCommand comandoFB = new FbCommand(sqlCommand, conn);
-                    FbDataAdapter cmd = new FbDataAdapter(comandoFB);
-                    DataSet dt = new DataSet();
+                    FbDataAdapter adapter = new FbDataAdapter(comandoFB);
+                    DataSet ds = new DataSet();
                     conn.Open();
                     comandoFB.ExecuteScalar();
-                    cmd.Fill(dt, tabela);                                                                   // para funcionar com mais de uma tabela
-                    return dt;
+                    adapter.Fill(ds, tabela);                                                                   // para funcionar com mais de uma tabela
+                    return ds;
                 }
             }
             catch (Exception ex)
@@ -67,8 +67,7 @@ namespace TestView
                 using (FirebirdSql.Data.FirebirdClient.FbConnection conn = new FirebirdSql.Data.FirebirdClient.FbConnection(Csb.ToString()))
                 {
                     conn.Open();
-                    string strSQL = sql;
-                    FirebirdSql.Data.FirebirdClient.FbCommand cmd = new FirebirdSql.Data.FirebirdClient.FbCommand(strSQL, conn);
+                    FirebirdSql.Data.FirebirdClient.FbCommand cmd = new FirebirdSql.Data.FirebirdClient.FbCommand(sql, conn);
                     cmd.ExecuteNonQuery();
                     return true;
                 }

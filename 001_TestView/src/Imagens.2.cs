@@ -16,8 +16,7 @@ namespace TestView
                 var imageBytes = ms.ToArray();
 
                 // Convert byte[] to Base64 String
-                var base64String = Convert.ToBase64String(imageBytes);
-                return base64String;
+                return Convert.ToBase64String(imageBytes);
             }
         }
 
@@ -37,8 +36,7 @@ namespace TestView
 
             // Convert byte[] to Image
             ms.Write(imageBytes, 0, imageBytes.Length);
-            var image = Image.FromStream(ms, true);
-            return image;
+            return Image.FromStream(ms, true);
         }
     }
 }
