@@ -80,10 +80,10 @@ namespace TestViewConnector
             {
                 // Registry entries arrive as "COMx:\Device\...", so the combo text takes the same
                 // "COMx | ..." shape that PortaComm stores.
-                var temp = p.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
-                comboBox1.Items.Add(temp[0] + @" | " + temp[1]);
+                var partes = p.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
+                comboBox1.Items.Add(partes[0] + @" | " + partes[1]);
                 // This is a substring match, so pos ends on the last entry that matches.
-                if (lstParam[0].Contains(temp[0]))
+                if (lstParam[0].Contains(partes[0]))
                 {
                     pos = comboBox1.Items.Count - 1;
                 }
@@ -177,7 +177,7 @@ namespace TestViewConnector
                 {
                     try
                     {
-                        if (_sp.IsOpen != true)
+                        if (!_sp.IsOpen)
                         {
                             var lstParam = Settings.Default.PortaComm.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                             if (!lstParam[0].Contains("COM0"))
@@ -197,12 +197,12 @@ namespace TestViewConnector
                                 }
                             }
                         }
-                        Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => imgSerialConectado.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri((_sp.IsOpen == false) ? "/TestViewConnector;component/LED_VERMELHO.ICO" : "/TestViewConnector;component/LED_VERDE.ICO", UriKind.Relative))));
+                        Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => imgSerialConectado.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(!_sp.IsOpen ? "/TestViewConnector;component/LED_VERMELHO.ICO" : "/TestViewConnector;component/LED_VERDE.ICO", UriKind.Relative))));
                         Dispatcher.Invoke(DispatcherPriority.Background,
                             new Action(
                                 () =>
                                 {
-                                    _mNotifyIcon.Icon = _sp.IsOpen == false
+                                    _mNotifyIcon.Icon = !_sp.IsOpen
                                                             ? Properties.Resources.WirelessVermelho
                                                             : Properties.Resources.WirelessVerde;
                                 }));
@@ -634,9 +634,9 @@ namespace TestViewConnector
             comboBox1.Items.Clear();
             foreach (var p in Verifica_Porta_COM())
             {
-                var temp = p.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
-                comboBox1.Items.Add(temp[0] + @" | " + temp[1]);
-                if (_sp.PortName.Contains(temp[0]))
+                var partes = p.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
+                comboBox1.Items.Add(partes[0] + @" | " + partes[1]);
+                if (_sp.PortName.Contains(partes[0]))
                 {
                     pos = comboBox1.Items.Count - 1;
                 }
